@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-namespace RALNEZO.PosGui2
+namespace DC.PosGui2
 {
 	/// <summary>
 	/// Trace listener that writes to one log file, or one file per day when daily mode is on. The

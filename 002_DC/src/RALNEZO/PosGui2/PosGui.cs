@@ -15,13 +15,13 @@ using System.Xml.Serialization;
 
 using Timer = System.Timers.Timer;
 
-using RALNEZO.PosGui2.Enums;
-using RALNEZO.PosGui2.Models;
-using RALNEZO.PosGui2.ViewModels;
-using Err = RALNEZO.PosGui2.Enums.Errors.Err;
+using DC.PosGui2.Enums;
+using DC.PosGui2.Models;
+using DC.PosGui2.ViewModels;
+using Err = DC.PosGui2.Enums.Errors.Err;
 
 
-namespace RALNEZO.PosGui2
+namespace DC.PosGui2
 {
     /// <summary>
     /// Listens for TCP connections and handles one XML request per connection. It shows the

@@ -436,7 +436,7 @@ namespace DC.PosGui2.ViewModels
             modeWindow = WindowsMode.INFO;
         }
 
-        private BitmapSource GetImage(System.Drawing.Icon ico)
+        internal BitmapSource GetImage(System.Drawing.Icon ico)
         {
             return Imaging.CreateBitmapSourceFromHIcon(ico.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
         }
@@ -599,9 +599,9 @@ namespace DC.PosGui2.ViewModels
 
             // Index is -1 while the items change, then 0 selects the first entry.
             Index = -1;
-            while (Items.Count > 2)
+            while (Items.Count > 0)
             {
-                Items.RemoveAt(1);
+                Items.RemoveAt(0);
             }
             foreach (string text in indexes)
             {
