@@ -56,10 +56,14 @@ namespace DC.PosGui2
 
         /// <summary>
         /// Items is a plain list that the model refills while the window is hidden, so the list
-        /// box is refreshed and given the model's Index each time the dialog shows.
+        /// box is refreshed and given the model's Index each time the dialog shows. FontSize
+        /// raises no change notification and SetSettings sets it after the window binds it, so
+        /// both font size bindings are read again here.
         /// </summary>
         private void ShowDialogWindow()
         {
+            GetBindingExpression(FontSizeProperty).UpdateTarget();
+            listBox.GetBindingExpression(FontSizeProperty).UpdateTarget();
             listBox.Items.Refresh();
             listBox.SelectedIndex = _model.Index;
             Show();
