@@ -787,9 +787,7 @@ namespace DC.PosGui2
         /// </summary>
         private Int32 ShowPrintBox(string strData)
         {
-            // Starts as 64. The switch only sets 64 again, so a print that completes normally also
-            // returns 64.
-            Int32 nResult = 64; //err
+            Int32 nResult = 0; //err
 
             try
             {
