@@ -15,6 +15,8 @@ namespace DualConnectorTestXml
         private readonly bool _isDaily;
 
         private StreamWriter fstream;
+        // Writers, Close and the flush timer share the writer, so they take this lock.
+        private readonly object fstreamLock = new object();
         private readonly System.Text.Encoding targetEncoding;
         private bool isData;
         private int LastWriteDay;
@@ -47,14 +49,17 @@ namespace DualConnectorTestXml
 
         public override void Close()
         {
-            if (fstream != null)
+            lock (fstreamLock)
             {
-                // Only logs the close if a file is open; a tracer that never wrote creates no file
-                // on close.
-                fstream.WriteLine(GetDataTime(null) + "Log closed...\tID{0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
-                fstream.Flush();
-                fstream.Close();
-                fstream = null;
+                if (fstream != null)
+                {
+                    // Only logs the close if a file is open; a tracer that never wrote creates no file
+                    // on close.
+                    fstream.WriteLine(GetDataTime(null) + "Log closed...\tID{0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
+                    fstream.Flush();
+                    fstream.Close();
+                    fstream = null;
+                }
             }
         }
 
@@ -67,28 +72,38 @@ namespace DualConnectorTestXml
         protected override void Dispose(bool disposing)
         {
             Close();
+            oTimer.Dispose();
             base.Dispose(disposing);
         }
 
         public override void Flush()
         {
-            if (fstream != null)
+            lock (fstreamLock)
             {
-                fstream.Flush();
+                if (fstream != null)
+                {
+                    fstream.Flush();
+                }
             }
             base.Flush();
         }
 
         public override void Write(string s)
         {
-            GetStreamWriter().Write(s);
-            isData = true;
+            lock (fstreamLock)
+            {
+                GetStreamWriter().Write(s);
+                isData = true;
+            }
         }
 
         public override void WriteLine(string s)
         {
-            GetStreamWriter().WriteLine(GetDataTime(null) + s + "\tID" + System.Threading.Thread.CurrentThread.ManagedThreadId);
-            isData = true;
+            lock (fstreamLock)
+            {
+                GetStreamWriter().WriteLine(GetDataTime(null) + s + "\tID" + System.Threading.Thread.CurrentThread.ManagedThreadId);
+                isData = true;
+            }
         }
 
         /// <summary>
@@ -104,8 +119,11 @@ namespace DualConnectorTestXml
             if (Filter == null || Filter.ShouldTrace(eventCache, source, eventType, id, message, null, null, null))
             {
                 string dt = GetDataTime(eventCache.DateTime.ToLocalTime());
-                GetStreamWriter().WriteLine(dt + message + "\tID" + eventCache.ThreadId);
-                isData = true;
+                lock (fstreamLock)
+                {
+                    GetStreamWriter().WriteLine(dt + message + "\tID" + eventCache.ThreadId);
+                    isData = true;
+                }
             }
         }
 
@@ -122,15 +140,18 @@ namespace DualConnectorTestXml
 
         private void OnTimedEvent(object source, ElapsedEventArgs e)
         {
-            if (fstream != null)
+            // Runs on a thread-pool thread; the lock keeps writers out until the flag is cleared.
+            lock (fstreamLock)
             {
-                if (isData)
+                if (fstream != null)
                 {
-                    // Runs on a thread-pool thread and is not synchronised with writers.
-                    fstream.Flush();
+                    if (isData)
+                    {
+                        fstream.Flush();
+                    }
+                    // Cleared even when nothing was flushed, so an idle tracer does no flushes.
+                    isData = false;
                 }
-                // Cleared even when nothing was flushed, so an idle tracer does no flushes.
-                isData = false;
             }
         }
 

@@ -96,11 +96,13 @@ namespace ClientApps.Tests
             string prefix = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "PosGui2_");
             var tracer = new DC.PosGui2.FileTracer(prefix, ".log", true);
             tracer.WriteLine("Сервер слушает");
+            tracer.WriteLine("<adata>{1}</adata>");
             tracer.Close();
 
             string file = prefix + DateTime.Now.ToString("yyyyMMdd") + ".log";
             string[] lines = File.ReadAllLines(file, Encoding.GetEncoding(1251));
             Assert.Matches(@"^\d\d\.\d\d\.\d\d \d\d:\d\d:\d\d\.\d{3} Сервер слушает\tID" + Thread.CurrentThread.ManagedThreadId + "$", lines[0]);
+            Assert.EndsWith(" <adata>{1}</adata>\tID" + Thread.CurrentThread.ManagedThreadId, lines[1]);
         }
     }
 

@@ -15,6 +15,8 @@ namespace DC.PosGui2
 		private readonly bool _isDaily;
 		DateTime writeEnable = DateTime.MinValue;
 		private static StreamWriter fstream;
+		// Writers, Close and the flush timer share the static writer, so they take this lock.
+		private static readonly object fstreamLock = new object();
 		private readonly System.Text.Encoding targetEncoding;
 		private bool isData;
 		private Int32 LastWriteDay;
@@ -41,12 +43,15 @@ namespace DC.PosGui2
 
 		public override void Close()
 		{
-			if (fstream != null)
+			lock (fstreamLock)
 			{
-			    fstream.WriteLine(GetDataTime() + "Log closed...\tID{0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
-				fstream.Flush();
-				fstream.Close();
-				fstream = null;
+				if (fstream != null)
+				{
+				    fstream.WriteLine(GetDataTime() + "Log closed...\tID{0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
+					fstream.Flush();
+					fstream.Close();
+					fstream = null;
+				}
 			}
 		}
 
@@ -63,35 +68,44 @@ namespace DC.PosGui2
 		protected override void Dispose(bool disposing)
 		{
 			Close();
+			oTimer.Dispose();
 			base.Dispose(disposing);
 		}
 
 		public override void Flush()
 		{
-			if (fstream != null)
-				fstream.Flush();
+			lock (fstreamLock)
+			{
+				if (fstream != null)
+					fstream.Flush();
+			}
 			base.Flush();
 		}
 
 		public override void Write(string s)
 		{
-			StreamWriter stream = GetStreamWriter();
-			if (stream != null)
+			lock (fstreamLock)
 			{
-				stream.Write(s);
-				isData = true;
+				StreamWriter stream = GetStreamWriter();
+				if (stream != null)
+				{
+					stream.Write(s);
+					isData = true;
+				}
 			}
 		}
 
 		public override void WriteLine(string s)
 		{
-			StreamWriter stream = GetStreamWriter();
-			if (stream != null)
+			lock (fstreamLock)
 			{
-				// The line gets a time prefix first and the managed thread id last. The message is
-				// concatenated into the format string, so braces in it are parsed as format items.
-				stream.WriteLine(GetDataTime() + s + "\tID{0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
-				isData = true;
+				StreamWriter stream = GetStreamWriter();
+				if (stream != null)
+				{
+					// The line gets a time prefix first and the managed thread id last.
+					stream.WriteLine(GetDataTime() + s + "\tID" + System.Threading.Thread.CurrentThread.ManagedThreadId);
+					isData = true;
+				}
 			}
 		}
 
@@ -106,14 +120,17 @@ namespace DC.PosGui2
 		{
 			if ((Filter == null) || Filter.ShouldTrace(eventCache, source, eventType, id, message, null, null, null))
 			{
-				StreamWriter stream = GetStreamWriter();
-				if (stream != null)
+				lock (fstreamLock)
 				{
-					// The event time comes from the trace cache in UTC and is shown in local time,
-					// so it matches lines written by WriteLine.
-					string _dtime = GetDataTime(eventCache.DateTime.ToLocalTime());
-					stream.WriteLine(_dtime + message + "\tID" + eventCache.ThreadId);
-					isData = true;
+					StreamWriter stream = GetStreamWriter();
+					if (stream != null)
+					{
+						// The event time comes from the trace cache in UTC and is shown in local time,
+						// so it matches lines written by WriteLine.
+						string _dtime = GetDataTime(eventCache.DateTime.ToLocalTime());
+						stream.WriteLine(_dtime + message + "\tID" + eventCache.ThreadId);
+						isData = true;
+					}
 				}
 			}
 		}
@@ -141,13 +158,16 @@ namespace DC.PosGui2
 
 		private void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
 		{
-			if (fstream != null)
+			lock (fstreamLock)
 			{
-				if (isData)
+				if (fstream != null)
 				{
-					fstream.Flush();
+					if (isData)
+					{
+						fstream.Flush();
+					}
+					isData = false;
 				}
-				isData = false;
 			}
 		}
 

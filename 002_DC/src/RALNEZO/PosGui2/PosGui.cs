@@ -135,8 +135,6 @@ namespace DC.PosGui2
             string[] parts = Configuration.Listen.Split(':');
 
             IPAddress ipa;
-            // If the IP part does not parse, this still returns true, with ListenAddress left
-            // null.
             if (IPAddress.TryParse(parts[0], out ipa))
             {
                 try
@@ -154,7 +152,7 @@ namespace DC.PosGui2
 
             }
 
-            return true;
+            return ListenAddress != null;
         }
 
         /// <summary>
@@ -195,15 +193,14 @@ namespace DC.PosGui2
         /// <summary>
         /// Рабочий поток
         /// </summary>
-        /// <param name="oListener"></param>
-        private void Worker(object oListener)
+        /// <param name="oClient"></param>
+        private void Worker(object oClient)
         {
             try
             {
-                var tcpListener = oListener as TcpListener;
-                // A SocketException, for example when the listener is stopped, ends this worker
+                // The client was accepted by the accept loop. A SocketException ends this worker
                 // quietly.
-                TcpClient client = tcpListener.AcceptTcpClient();
+                TcpClient client = oClient as TcpClient;
 
                 MakeTransaction(client);
 
@@ -229,12 +226,10 @@ namespace DC.PosGui2
                         // notice _needStops. The listener is stopped only after the loop ends.
                         if (listener.Pending())
                         {
-                            // A worker is started as soon as a connection is pending, before it is
-                            // accepted. A second poll can see the same connection and start a
-                            // second worker, which then waits in AcceptTcpClient for the next
-                            // client.
+                            // The pending connection is accepted here, before the next poll, so
+                            // each connection gets exactly one worker.
                             threadWorker = new Thread(Worker);
-                            threadWorker.Start(oListener);
+                            threadWorker.Start(listener.AcceptTcpClient());
                         }
                         else
                         {
@@ -309,7 +304,14 @@ namespace DC.PosGui2
                          // With no resolver, the parser never fetches external DTDs or entities
                          // named in the request.
                          xDoc.XmlResolver = null;
-                         xDoc.LoadXml(strData);
+                         try
+                         {
+                             xDoc.LoadXml(strData);
+                         }
+                         catch (XmlException)
+                         {
+                             // Not well-formed: the document stays empty and the answer is 1.
+                         }
 
                          // request корневой элемент
                          XmlNode xRoot = xDoc.SelectSingleNode(@"request");
@@ -325,8 +327,7 @@ namespace DC.PosGui2
                              if ((nType != null) && (!string.IsNullOrEmpty(nType.InnerText)))
                              {
                                  // Default timeout is 10 seconds. If the timeout is missing, empty
-                                 // or not a number it stays 10. A non-numeric value makes TryParse
-                                 // set it to 0.
+                                 // or not a number it stays 10.
                                  Int32 nTimeout = 10;
 
                                  // Сообщение
@@ -336,7 +337,10 @@ namespace DC.PosGui2
                                  XmlNode xTimeoutSec = xRoot.SelectSingleNode(@"timeout");
                                  if ((xTimeoutSec != null) && (!string.IsNullOrEmpty(xTimeoutSec.InnerText)))
                                  {
-                                     Int32.TryParse(xTimeoutSec.InnerText, out nTimeout);
+                                     if (!Int32.TryParse(xTimeoutSec.InnerText, out nTimeout))
+                                     {
+                                         nTimeout = 10;
+                                     }
                                  }
 
                                  // dostavit
@@ -419,8 +423,8 @@ namespace DC.PosGui2
                  {
                      client.GetStream().Flush();
                  }
-                client.Close();
             }
+            client.Close();
         }
 
         /// <summary>
@@ -819,7 +823,7 @@ namespace DC.PosGui2
             try
             {
                 ser = new XmlSerializer(typeof(PosGUIModel));
-                using (FileStream fs = new FileStream(fileName, FileMode.Open))
+                using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
                 {
                     Configuration = (PosGUIModel)ser.Deserialize(fs);
                 }
@@ -958,7 +962,7 @@ namespace DC.PosGui2
         /// </summary>
         public volatile DialogResults DlgResult;
 
-        private bool needFinish;
+        private volatile bool needFinish;
 
         public RouteMessageBox(DialogViewModel dlg):this()
         {
@@ -1228,6 +1232,7 @@ namespace DC.PosGui2
                 // returns. Process then gets released without a dialog being shown.
                 if (_dlg.ShowEditSetting(messData.Queries) != 0)
                 {
+                    _dlg.OnFinish -= _dlg_OnFinish;
                     DlgResult = DialogResults.Error;
                     return;
                 }

@@ -320,29 +320,29 @@ namespace DC.PosGui2.ViewModels
         }
         private void OnButton1CommandExecute(object o)
         {
+            _oTimer.Stop();
             // DialogReturn is set before GetData, so GetData's timeout check sees the button's
             // result.
             DialogReturn = Button1.Result;
             Visible = false;
             GetData();
             OnFinish?.Invoke(DialogReturn);
-            _oTimer.Stop();
         }
         private void OnButton2CommandExecute(object o)
         {
+            _oTimer.Stop();
             DialogReturn = Button2.Result;
             Visible = false;
             GetData();
             OnFinish?.Invoke(DialogReturn);
-            _oTimer.Stop();
         }
         private void OnButton3CommandExecute(object o)
         {
+            _oTimer.Stop();
             DialogReturn = Button3.Result;
             Visible = false;
             GetData();
             OnFinish?.Invoke(DialogReturn);
-            _oTimer.Stop();
         }
 
         private ICommand hideCommand;

@@ -31,11 +31,10 @@ namespace DC.PosGui2.ViewModels
         {
             get { return _selectedItemId; }
             set {
-                // Raises no change notification, so a bound view is not refreshed when code sets
-                // it.
                 if (value != _selectedItemId)
                 {
                     _selectedItemId = value;
+                    OnPropertyChanged("SelectedItemId");
                 }
             }
         }
