@@ -39,9 +39,9 @@ namespace ClientSupportSystem.Infrastructure.IKR
                 if (mainChildNode != null)
                 {
                     // Only the first matching element is used.
-                    var childNode = mainChildNode.SelectNodes(paramName);
-                    if (childNode != null && childNode.Count > 0)
-                        return trim ? childNode[0].InnerText.Trim().Replace("\r\n", " ") : childNode[0].InnerText;
+                    var childNodes = mainChildNode.SelectNodes(paramName);
+                    if (childNodes != null && childNodes.Count > 0)
+                        return trim ? childNodes[0].InnerText.Trim().Replace("\r\n", " ") : childNodes[0].InnerText;
                     else
                         if (!trim) return "";
                 }

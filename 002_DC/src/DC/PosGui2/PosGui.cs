@@ -112,13 +112,13 @@ namespace DC.PosGui2
             // задаем последнюю позицию окна запроса
             if (_parentForm != null && _dlg != null)
             {
-                Point location1 = _parentForm.dlgLoc;
+                Point dlgLocation = _parentForm.dlgLoc;
                 // -1 on either axis means no saved position, so the dialog keeps its default
                 // placement.
-                if((location1.X != -1) && (location1.Y != -1))
+                if((dlgLocation.X != -1) && (dlgLocation.Y != -1))
                 {
-                    _dlg.TopPos = location1.Y;
-                    _dlg.LeftPos = location1.X;
+                    _dlg.TopPos = dlgLocation.Y;
+                    _dlg.LeftPos = dlgLocation.X;
 
                 }
             }
@@ -404,7 +404,7 @@ namespace DC.PosGui2
                              if (!string.IsNullOrEmpty(strAddData))
                              {
                                  XmlNode xAddDataOut = xDocOut.CreateElement("adata");
-                                 xAddDataOut.InnerText = strAddData.ToString();
+                                 xAddDataOut.InnerText = strAddData;
                                  xRootOut.AppendChild(xAddDataOut);
                              }
 
@@ -1360,9 +1360,8 @@ namespace DC.PosGui2
 
                     DlgResult = DialogResults.Ok;
                 }
-                catch (Exception exp)
+                catch (Exception)
                 {
-                    String s = exp.Message;
                     DlgResult = DialogResults.Error;
                 }
             }

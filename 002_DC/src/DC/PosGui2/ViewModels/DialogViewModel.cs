@@ -360,7 +360,7 @@ namespace DC.PosGui2.ViewModels
                     });
                 }
 
-                return hideCommand; ;
+                return hideCommand;
             }
         }
 
@@ -377,7 +377,7 @@ namespace DC.PosGui2.ViewModels
                     });
                 }
 
-                return showCommand; ;
+                return showCommand;
             }
         }
 
@@ -393,7 +393,7 @@ namespace DC.PosGui2.ViewModels
                         this.UpdateAction.Invoke();
                     });
                 }
-                return updateCommand; ;
+                return updateCommand;
             }
         }
 
